@@ -69,6 +69,7 @@ namespace ConsolePdfSplitter
                 }
                 Distributers = Distributers + getBetween(text, "City", "Country");
             }
+            index.Add(reader.NumberOfPages + 1);
 
 
 
@@ -160,7 +161,7 @@ namespace ConsolePdfSplitter
             {
                 Document document = new Document();
                 PdfCopy copy = new PdfCopy(document,
-                    new FileStream(outputPath + @"\"+ pdfFileName+".pdf", FileMode.Create));
+                    new FileStream(Path.Combine(outputPath, pdfFileName + ".pdf"), FileMode.Create));
                 document.Open();
                 for (int i = startPage; i < startPage + interval; i++)
                 {
