@@ -16,7 +16,7 @@ namespace Prime_Statment_Separator.Tests
 
         static readonly string MonthFolder = InputFolder + "Prepaid Prime Statement " + DateTime.Now.AddMonths(-1).ToString("MMMM yyyy");
 
-        static readonly string MonthAndYear = DateTime.Now.AddMonths(-1).ToString("MMMM") + " " + DateTime.Now.ToString("yyyy");
+        static readonly string MonthAndYear = DateTime.Now.AddMonths(-1).ToString("MMMM yyyy");
 
         static void WritePdf(string path, params string[][] pages)
         {
@@ -32,14 +32,14 @@ namespace Prime_Statment_Separator.Tests
             document.Close();
         }
 
-        // A fresh working directory whose input folder holds a statement from two months back.
+        // A fresh working directory whose input folder holds a statement from this month last year.
         static void StartInFreshFolderWithOldStatement()
         {
             Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName);
             Directory.CreateDirectory(InputFolder);
             string old = Path.Combine(InputFolder, "Old Prepaid Prime Statement ALL.pdf");
             WritePdf(old, new[] { "City Aswan", "Old", "Country Egypt" });
-            File.SetLastWriteTime(old, DateTime.Now.AddMonths(-2));
+            File.SetLastWriteTime(old, DateTime.Now.AddYears(-1));
         }
 
         static Exception RunMain()
@@ -52,6 +52,10 @@ namespace Prime_Statment_Separator.Tests
         public void SplitsThisMonthsStatementIntoOnePdfPerDistributor()
         {
             StartInFreshFolderWithOldStatement();
+            // An earlier statement this month, found after the newest one.
+            string earlier = Path.Combine(Directory.CreateDirectory(Path.Combine(InputFolder, "Earlier")).FullName, "Prepaid Prime Statement ALL.pdf");
+            WritePdf(earlier, new[] { "City Luxor", "Earlier", "Country Egypt" });
+            File.SetLastWriteTime(earlier, new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1));
             WritePdf(Path.Combine(InputFolder, "Prepaid Prime Statement ALL.pdf"),
                 new[] { "City Cairo", "A", "Country Egypt", "Code 100001234567" },
                 new[] { "Totals" },

@@ -88,7 +88,7 @@ namespace ConsolePdfSplitter
 
             date = DateTime.Now;
 
-            string YearOfFile = date.ToString("yyyy");
+            string YearOfFile = date.AddMonths(-1).ToString("yyyy");
 
 
 
@@ -115,12 +115,13 @@ namespace ConsolePdfSplitter
         {
 
 
-            string month = DateTime.Now.ToString("MMMM");
+            string month = DateTime.Now.ToString("MMMM yyyy");
             string FolderPath = @"C:\MIS\ReportExtractor\Downloader\Temp\";
 
 
             List<string> files = Directory.EnumerateFiles(FolderPath, "*.pdf", SearchOption.AllDirectories)
-            .Where(x => File.GetLastWriteTime(x).ToString("MMMM") == month && x.Contains("Prepaid Prime Statement ALL"))
+            .Where(x => File.GetLastWriteTime(x).ToString("MMMM yyyy") == month && x.Contains("Prepaid Prime Statement ALL"))
+            .OrderBy(x => File.GetLastWriteTime(x))
            .ToList();
 
 
