@@ -14,9 +14,9 @@ namespace Prime_Statment_Separator.Tests
     {
         const string InputFolder = @"C:\MIS\ReportExtractor\Downloader\Temp\";
 
-        static readonly string MonthFolder = InputFolder + "Prepaid Prime Statement " + DateTime.Now.AddMonths(-1).ToString("MMMM yyyy");
-
         static readonly string MonthAndYear = DateTime.Now.AddMonths(-1).ToString("MMMM yyyy");
+
+        static readonly string MonthFolder = InputFolder + "Prepaid Prime Statement " + MonthAndYear;
 
         static void WritePdf(string path, params string[][] pages)
         {
