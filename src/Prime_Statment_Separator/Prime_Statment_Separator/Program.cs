@@ -76,7 +76,6 @@ namespace ConsolePdfSplitter
 
 
             Program pPdf = new Program();
-            int a = 0;
             int PdfindexToStart = 1;
             int PagesNumber;
 
@@ -95,15 +94,13 @@ namespace ConsolePdfSplitter
             for (int i = 0; i < (index.Count - 1); i++)
             {
 
-                string[] DistributorName = chekStatment[a].Split('\n');
-
-                a++;
+                string[] DistributorName = chekStatment[i].Split('\n');
 
                 PagesNumber = index[i + 1] - index[i];
 
                 PdfindexToStart = index[i];
 
-                pPdf.SplitAndSaveInterval(MyFileName, Directory, PdfindexToStart, PagesNumber, DistributorName[1] + " " + chekDap[a - 1] + " " + MonthOfFile + " " + YearOfFile);
+                pPdf.SplitAndSaveInterval(MyFileName, Directory, PdfindexToStart, PagesNumber, DistributorName[1] + " " + chekDap[i] + " " + MonthOfFile + " " + YearOfFile);
             }
 
             Console.WriteLine("  ---------------    Misson is Completed!!  ------------");
