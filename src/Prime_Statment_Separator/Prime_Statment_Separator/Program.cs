@@ -85,9 +85,7 @@ namespace ConsolePdfSplitter
 
             string MonthOfFile = date.ToString("MMMM");
 
-            date = DateTime.Now;
-
-            string YearOfFile = date.AddMonths(-1).ToString("yyyy");
+            string YearOfFile = date.ToString("yyyy");
 
 
 
